@@ -3,7 +3,6 @@ using System.IO;
 using System.Runtime.InteropServices;
 using Microsoft.Win32;
 using SldWorks;
-using SWConst = SolidWorks.Interop.swconst;
 using SWPublished = SolidWorks.Interop.swpublished;
 
 using LORLETIA.ProjectAssistant.Localization;
@@ -11,6 +10,7 @@ using LORLETIA.ProjectAssistant.Presentation;
 using LORLETIA.ProjectAssistant.Presentation.CommandHandlers;
 using LORLETIA.ProjectAssistant.Presentation.CommandTabs;
 using LORLETIA.ProjectAssistant.Presentation.CommandTabs.Part;
+using LORLETIA.ProjectAssistant.Presentation.CommandTabs.Utilities;
 
 namespace LORLETIA.ProjectAssistant
 {
@@ -150,6 +150,8 @@ namespace LORLETIA.ProjectAssistant
             assemblyTabBuilder.Build();
             DrawingCommandTabBuilder             drawingTabBuilder   = new DrawingCommandTabBuilder(_cmdMgr);
             drawingTabBuilder.Build();
+            UtilitiesCommandTabBuilder           utilitiesTabBuilder = new UtilitiesCommandTabBuilder(_cmdMgr);
+            utilitiesTabBuilder.Build();
         }
 
         /// <summary>
@@ -172,8 +174,8 @@ namespace LORLETIA.ProjectAssistant
                 RemoveCommandTabAndGroup(1, PartCommandButtonDefinition._Part_cmdGroup_Name, Part_cmdGroup_ID);
                 RemoveCommandTabAndGroup(2, AssemblyCommandButtonDefinition._Assembly_cmdGroup_Name, Assembly_cmdGroup_ID);
                 RemoveCommandTabAndGroup(3, DrawingCommandButtonDefinition._Drawing_cmdGroup_Name, Drawing_cmdGroup_ID);
-                // The utilities group is removed under the part document type (1).
-                RemoveCommandTabAndGroup(1, UtilitiesCommandButtonDefinition._Utilities_cmdGroup_Name, Utilities_cmdGroup_ID);
+                // The utilities tab is built for no document (0).
+                RemoveCommandTabAndGroup(0, UtilitiesCommandButtonDefinition._Utilities_cmdGroup_Name, Utilities_cmdGroup_ID);
 
                 // FinalReleaseComObject drops every reference count, so neither field can be used
                 // after this call.

@@ -103,7 +103,7 @@ namespace LORLETIA.ProjectAssistant.ConverterModule.Presentation
                 {
                     // The target is always the other format. A DWG becomes DXF and anything else
                     // detected becomes DWG.
-                    var targetFormat = format == FileFormat.DWG ? FileFormat.DXF : FileFormat.DWG;
+                    var targetFormat = format == FileFormat.Dwg ? FileFormat.Dxf : FileFormat.Dwg;
                     var target = _converter.GetTargetPath(path, targetFormat);
                     var job = new ConversionJob
                     {

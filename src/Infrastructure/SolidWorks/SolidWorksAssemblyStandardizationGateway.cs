@@ -322,7 +322,7 @@ namespace LORLETIA.ProjectAssistant.Infrastructure.SolidWorks
             // StartsWith and "br", the path "BR-100.SLDPRT" matches.
             string filterText = options.NameFilterText.Trim();
 
-            if (options.NameFilterMode == NameFilterMode.NoFilter || filterText.Length == 0)
+            if (options.NameFilterMode == NameFilterMode.None || filterText.Length == 0)
             {
                 return true;
             }

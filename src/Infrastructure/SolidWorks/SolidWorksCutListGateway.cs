@@ -7,7 +7,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 using SldWorks;
-using swconst;
+using SwConst;
 
 namespace LORLETIA.ProjectAssistant.Infrastructure.SolidWorks
 {
@@ -537,7 +537,7 @@ namespace LORLETIA.ProjectAssistant.Infrastructure.SolidWorks
                 null);
 
             // Lets pending window messages run between exports.
-            Application.DoEvents();
+            System.Windows.Forms.Application.DoEvents();
             return exported;
         }
 

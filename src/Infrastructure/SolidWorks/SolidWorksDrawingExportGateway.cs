@@ -4,7 +4,7 @@ using System.IO;
 using LORLETIA.ProjectAssistant.Domain.Ports;
 using LORLETIA.ProjectAssistant.Localization;
 using SldWorks;
-using swconst;
+using SwConst;
 
 namespace LORLETIA.ProjectAssistant.Infrastructure.SolidWorks
 {

@@ -5,6 +5,7 @@ using LORLETIA.ProjectAssistant.Domain.Models;
 using LORLETIA.ProjectAssistant.Domain.Ports;
 using LORLETIA.ProjectAssistant.Localization;
 using SldWorks;
+using SwConst;
 
 namespace LORLETIA.ProjectAssistant.Infrastructure.SolidWorks
 {

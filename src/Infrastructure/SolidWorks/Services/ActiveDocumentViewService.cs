@@ -1,5 +1,6 @@
 using LORLETIA.ProjectAssistant.Domain.Ports;
 using SldWorks;
+using SwConst;
 
 namespace LORLETIA.ProjectAssistant.Infrastructure.SolidWorks.Services
 {
