@@ -2,11 +2,12 @@
 //   mono SolidWorksStub.exe <add-in dll> [document] [--run Callback] [--close]
 // Registers the add-in through its [ComRegisterFunction], reads the Title from the key written,
 // creates the class by the GUID the key names and calls ConnectToSW. Its main window is the Frame:
-// File > Open/Save/Close, the command tabs the add-in registered for the active document type as
-// buttons (a press calls the callback by name), and a tree of the active document's model in which
-// bodies, components and drawing views can be checked to select them. --run presses a button once
-// the window shows (--close then closes the window). Closing calls DisconnectFromSW and the
-// [ComUnregisterFunction]. Every step is printed as one line through StubLog.
+// File > Open/Save/Close, Window (switch the active document), the command tabs the add-in
+// registered for the active document type as buttons (a press calls the callback by name), and a
+// tree of the active document's model in which bodies, components and drawing views can be checked
+// to select them. --run presses a button once the window shows (--close then closes the window).
+// Closing calls DisconnectFromSW and the [ComUnregisterFunction]. Every step is printed as one line
+// through StubLog.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -67,7 +68,8 @@ namespace SldWorks
                     return 1;
                 }
                 title = key.GetValue("Title") as string ?? "";
-                guid = new Guid(Path.GetFileName(key.Name.TrimEnd('\\')));
+                string name = key.Name.TrimEnd('\\', '/');
+                guid = new Guid(name.Substring(name.LastIndexOfAny(new[] { '\\', '/' }) + 1));
             }
             StubLog.Write($"host: add-in registered with title '{title}' (key {keyName})");
 
@@ -175,6 +177,20 @@ namespace SldWorks
             file.DropDownItems.Add(new ToolStripSeparator());
             file.DropDownItems.Add("E&xit", null, (s, e) => Close());
             menu.Items.Add(file);
+            var windows = new ToolStripMenuItem("&Window");
+            windows.DropDownOpening += (s, e) =>
+            {
+                windows.DropDownItems.Clear();
+                foreach (ModelDoc2 doc in _app.Documents)
+                {
+                    string docTitle = doc.GetTitle();
+                    var entry = new ToolStripMenuItem(docTitle, null, (s2, e2) => Activate(docTitle)) { Checked = ReferenceEquals(doc, ActiveModel) };
+                    windows.DropDownItems.Add(entry);
+                }
+                if (windows.DropDownItems.Count == 0) windows.DropDownItems.Add(new ToolStripMenuItem("(no documents)") { Enabled = false });
+            };
+            windows.DropDownItems.Add(new ToolStripMenuItem("(no documents)") { Enabled = false });
+            menu.Items.Add(windows);
 
             var statusStrip = new StatusStrip();
             statusStrip.Items.Add(_status);
@@ -206,6 +222,14 @@ namespace SldWorks
             {
                 if (dialog.ShowDialog(this) == DialogResult.OK) Open(dialog.FileName);
             }
+            RefreshView();
+        }
+
+        private void Activate(string docTitle)
+        {
+            int errors = 0;
+            _app.ActivateDoc2(docTitle, true, ref errors);
+            StubLog.Write($"host: activated {docTitle}");
             RefreshView();
         }
 
@@ -324,9 +348,13 @@ namespace SldWorks
             string name = (string)element.Attribute("name");
             string type = (string)element.Attribute("type");
             if (!string.IsNullOrEmpty(name)) text += " " + name;
+            string value = (string)element.Attribute("value");
             if (!string.IsNullOrEmpty(type)) text += " (" + type + ")";
-            if (IsSelectable(element)) text += "  [select]";
+            if (value != null) text += " = " + value;
+            bool selectable = IsSelectable(element);
+            if (selectable) text += "  [select]";
             var node = new TreeNode(text) { Tag = element, Checked = selected.Contains(element) };
+            if (!selectable) node.ForeColor = SystemColors.GrayText;
             foreach (XElement child in element.Elements()) node.Nodes.Add(MakeNode(child, selected));
             return node;
         }

@@ -7,6 +7,10 @@ namespace SwConst
     public enum swCommandTabButtonTextDisplayStyle_e { swCommandTabButton_TextHorizontal = 1 }
     public enum swPropertyManagerPageControlType_e { swControlType_Label = 1, swControlType_Checkbox = 2, swControlType_Button = 3, swControlType_Option = 4, swControlType_Textbox = 5, swControlType_Listbox = 6, swControlType_Combobox = 7 }
     public enum swPropertyManagerPageControlLeftAlign_e { swControlAlign_LeftEdge = 1, swControlAlign_Indent = 2 }
+    [System.Flags] public enum swPropertyManagerPageOptions_e { swPropertyManagerOptions_OkayButton = 1, swPropertyManagerOptions_CancelButton = 2 }
+    public enum swPropertyManagerPageCloseReasons_e { swPropertyManagerPageClose_Okay = 1, swPropertyManagerPageClose_Cancel = 2 }
+    [System.Flags] public enum swAddGroupBoxOptions_e { swGroupBoxOptions_Visible = 1 }
+    [System.Flags] public enum swAddControlOptions_e { swControlOptions_Visible = 1, swControlOptions_Enabled = 2 }
     public enum swAddComponentConfigOptions_e { swAddComponentConfigOptions_CurrentSelectedConfig = 0 }
     public enum swBodyType_e { swSolidBody = 0 }
     public enum swComponentSuppressionState_e { swComponentSuppressed = 0, swComponentLightweight = 1, swComponentFullyResolved = 2, swComponentFullyLightweight = 4 }

@@ -100,6 +100,7 @@ namespace LORLETIA.ProjectAssistant.ConverterModule.Services
                         job.Status = ConversionStatus.Failed;
                         job.ErrorMessage = "Unrecognized format";
                         ConversionFailed?.Invoke(job.SourcePath, job.ErrorMessage);
+                        ProgressChanged?.Invoke(i + 1, jobs.Count);
                         continue;
                     }
 
