@@ -54,6 +54,8 @@ namespace SldWorks
     {
         private readonly List<ModelDoc2> _documents = new List<ModelDoc2>();
         private readonly Dictionary<int, int> _integerPreferences = new Dictionary<int, int>();
+        /// <summary>Models read only as components or references: loaded, but no window of their own to fall back to.</summary>
+        private readonly HashSet<ModelDoc2> _referenceOnly = new HashSet<ModelDoc2>();
         private int _untitledCount;
 
         public CommandManager Commands { get; } = new CommandManager();
@@ -88,6 +90,7 @@ namespace SldWorks
                 StubLog.Write("opened " + path);
             }
 
+            _referenceOnly.Remove(doc);
             SetActive(doc);
             return doc;
         }
@@ -107,6 +110,7 @@ namespace SldWorks
             if (doc != null)
             {
                 _documents.Add(doc);
+                _referenceOnly.Add(doc);
             }
 
             return doc;
@@ -185,10 +189,11 @@ namespace SldWorks
             }
 
             _documents.Remove(doc);
+            _referenceOnly.Remove(doc);
             StubLog.Write("closed " + doc.GetTitle());
             if (ReferenceEquals(ActiveDoc, doc))
             {
-                SetActive(_documents.LastOrDefault());
+                SetActive(_documents.LastOrDefault(d => !_referenceOnly.Contains(d)));
             }
         }
 

@@ -270,27 +270,28 @@ namespace SldWorks
 
         public bool SetUserPreferenceInteger(int userPreferenceValue, int userPreferenceOption, int value)
         {
-            SetPreference(userPreferenceValue, value.ToString(CultureInfo.InvariantCulture));
+            SetPreference("preference", userPreferenceValue, value.ToString(CultureInfo.InvariantCulture));
             return true;
         }
 
         public bool SetUserPreferenceToggle(int userPreferenceValue, int userPreferenceOption, bool onFlag)
         {
-            SetPreference(userPreferenceValue, onFlag ? "true" : "false");
+            SetPreference("toggle", userPreferenceValue, onFlag ? "true" : "false");
             return true;
         }
 
-        private void SetPreference(int id, string value)
+        /// <summary>Integer preferences and toggles are kept apart (<preference id> and <toggle id>), as their ids overlap.</summary>
+        private void SetPreference(string kind, int id, string value)
         {
-            XElement preference = _doc.Root.Elements("preference").FirstOrDefault(p => (int?)p.Attribute("id") == id);
+            XElement preference = _doc.Root.Elements(kind).FirstOrDefault(p => (int?)p.Attribute("id") == id);
             if (preference == null)
             {
-                preference = new XElement("preference", new XAttribute("id", id));
+                preference = new XElement(kind, new XAttribute("id", id));
                 _doc.Root.AddFirst(preference);
             }
 
             preference.SetAttributeValue("value", value);
-            StubLog.Write(_doc.GetTitle() + ": preference " + id + " = " + value);
+            StubLog.Write(_doc.GetTitle() + ": " + kind + " " + id + " = " + value);
         }
 
         /// <summary>Deletes the selected features (with what they hold).</summary>
