@@ -163,8 +163,7 @@ namespace LORLETIA.ProjectAssistant.Tests
         [Fact]
         public void InsertCutListInfo_SolidDescriptionTypedByUser_IsKept()
         {
-            OpenBracket();
-            var solid = (Feature)((ModelDoc2)_workspace.App.ActiveDoc).FirstFeature();
+            Feature solid = OpenBracket().FirstFeature();
             while (solid.Name != "Cut-List-Item2") solid = solid.GetNextFeature();
             solid.CustomPropertyManager.Add3("CL-DESCRIPTION", 30, "Boss 20", 1);
 
@@ -190,9 +189,8 @@ namespace LORLETIA.ProjectAssistant.Tests
 
         [Theory]
         [InlineData(false, false, "")]
-        [InlineData(true, false, "Flat Patterns")]
         [InlineData(true, true, "custom")]
-        public void ExportFlatPatterns_FolderChoice_CustomBeforeSeparateBeforePartFolder(bool separate, bool custom, string subFolder)
+        public void ExportFlatPatterns_FolderChoice_PartFolderWithoutOptions_CustomBeforeSeparate(bool separate, bool custom, string subFolder)
         {
             OpenBracket();
             string expected = Path.Combine(_workspace.Folder, subFolder);

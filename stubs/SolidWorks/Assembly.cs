@@ -65,10 +65,11 @@ namespace SldWorks
             return state == (int)swComponentSuppressionState_e.swComponentFullyResolved ? _owner.App.GetOrLoad(GetPathName()) : null;
         }
 
+        /// <summary>The part's bodies as seen in the assembly: selecting one selects it in the assembly.</summary>
         public object GetBodies2(int bodyType)
         {
             var part = GetModelDoc2() as PartDoc;
-            return part?.GetBodies2(bodyType, false);
+            return part?.Root.Descendants("body").Select(b => (object)new Body2(_owner, b)).ToArray();
         }
 
         public bool Select4(bool append, SelectData data, bool showPopup)

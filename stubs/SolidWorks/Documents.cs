@@ -415,6 +415,13 @@ namespace SldWorks
                 }
             }
 
+            // A cut-list folder left without bodies leaves the cut list.
+            foreach (XElement folder in _doc.Features.Where(f => (string)f.Attribute("type") == "CutListFolder" && !f.Elements("body").Any()).ToList())
+            {
+                folder.Remove();
+                StubLog.Write(_doc.GetTitle() + ": empty cut-list folder removed " + (string)folder.Attribute("name"));
+            }
+
             _doc.Selection.Clear();
             return _doc.AddFeature(keepBodies ? "Body-Delete/Keep" : "Body-Delete", "BodyDelete");
         }

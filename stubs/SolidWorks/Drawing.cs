@@ -1,5 +1,5 @@
 // Stand-in for the CAD system's drawing API on the XML model: <sheet name width height> holding
-// <view name model x y width height angle flatPattern bodies> with <balloon> elements. Exporting a
+// <view name model x y width height angle flatPattern bendNotes bodies> with <balloon> elements. Exporting a
 // drawing to .dwg or .dxf writes the current sheet, to .pdf every sheet (plain files, nothing rendered).
 using System;
 using System.Globalization;
@@ -102,7 +102,11 @@ namespace SldWorks
         public bool ShowSheetMetalBendNotes
         {
             get { return (bool?)Element.Attribute("bendNotes") ?? false; }
-            set { Element.SetAttributeValue("bendNotes", value ? "true" : "false"); }
+            set
+            {
+                Element.SetAttributeValue("bendNotes", value ? "true" : "false");
+                StubLog.Write(_drawing.GetTitle() + ": view " + Name + " bend notes " + (value ? "shown" : "hidden"));
+            }
         }
 
         /// <summary>The view's rotation in radians, anticlockwise.</summary>
@@ -116,7 +120,7 @@ namespace SldWorks
             }
         }
 
-        /// <summary>The bodies the view shows; null when it shows the whole model.</summary>
+        /// <summary>The bodies the view shows; null when it shows the whole model. Only bodies of the model the view shows are kept.</summary>
         public object Bodies
         {
             get
@@ -129,7 +133,8 @@ namespace SldWorks
             }
             set
             {
-                string names = string.Join(",", ((object[])value).OfType<Body2>().Select(b => b.Name));
+                var model = ReferencedDocument as ModelDoc2;
+                string names = string.Join(",", ((object[])value).OfType<Body2>().Where(b => b.Document == model).Select(b => b.Name));
                 Element.SetAttributeValue("bodies", names);
                 StubLog.Write(_drawing.GetTitle() + ": view " + Name + " shows " + names);
             }
@@ -197,12 +202,16 @@ namespace SldWorks
             return AddView(modelName, x, y, null, false);
         }
 
-        /// <summary>A flat-pattern view of the sheet-metal body selected in the part; null when none is.</summary>
+        /// <summary>
+        /// A flat-pattern view of the sheet-metal body selected in the part; null when none is, or when
+        /// that body has no flat-pattern feature (type FlatPattern among its features).
+        /// </summary>
         public View CreateFlatPatternViewFromModelView3(string modelName, string configName, double x, double y, double z, bool hideBendLines, bool flipView)
         {
             var part = App.GetOrLoad(modelName) as PartDoc;
             XElement body = part?.Selection.FirstOrDefault(e => e.Name.LocalName == "body" && (int?)e.Parent.Attribute("cutListType") == (int)swCutListType_e.swSheetmetalCutlist);
-            return body == null ? null : AddView(modelName, x, y, (string)body.Attribute("name"), true);
+            bool flattens = body != null && ((object[])new Body2(part, body).GetFeatures()).OfType<Feature>().Any(f => f.GetTypeName2() == "FlatPattern");
+            return flattens ? AddView(modelName, x, y, (string)body.Attribute("name"), true) : null;
         }
 
         private View AddView(string modelName, double x, double y, string body, bool flatPattern)

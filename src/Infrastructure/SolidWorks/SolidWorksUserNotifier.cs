@@ -58,13 +58,17 @@ namespace LORLETIA.ProjectAssistant.Infrastructure.SolidWorks
         {
             // With no main window handle the box has no owner and can open behind the application.
             IntPtr ownerHandle = SolidWorksMainWindow.GetHandle(_swApp);
+            // A yes/no question defaults to No, as IUserNotifier.Confirm promises.
+            MessageBoxDefaultButton defaultButton = buttons == MessageBoxButtons.YesNo
+                ? MessageBoxDefaultButton.Button2
+                : MessageBoxDefaultButton.Button1;
             if (ownerHandle == IntPtr.Zero)
             {
-                return MessageBox.Show(message, MessageTitle, buttons, icon);
+                return MessageBox.Show(message, MessageTitle, buttons, icon, defaultButton);
             }
 
             // Wraps the raw handle because MessageBox.Show takes an owner only as IWin32Window.
-            return MessageBox.Show(new OwnerWindow(ownerHandle), message, MessageTitle, buttons, icon);
+            return MessageBox.Show(new OwnerWindow(ownerHandle), message, MessageTitle, buttons, icon, defaultButton);
         }
 
         private sealed class OwnerWindow : IWin32Window
