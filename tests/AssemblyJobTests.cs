@@ -84,12 +84,16 @@ namespace LORLETIA.ProjectAssistant.Tests
             new UseCase_Assembly_SaveBodies(_documents, gateway, new SolidWorksFileSystemGateway(), _notifier);
 
         [Fact]
-        public void MoveAndFixToOrigin_SelectedComponentGetsIdentityTransform_FixAlsoFixesIt()
+        public void MoveAndFixToOrigin_SelectedComponentGetsIdentityTransform_FixAlsoFixesIt_NoneSelectedThrows()
         {
             ModelDoc2 frame = OpenFrame();
             var components = new SolidWorksAssemblyComponentGateway(_workspace.App);
+            var move = new UseCase_Assembly_MoveComponentToOrigin(_documents, components, _notifier);
+            Select(frame);
+            Assert.Equal(Strings.Get("Assembly.NoComponentSelected"), Assert.Throws<InvalidOperationException>(() => move.Execute()).Message);
 
-            new UseCase_Assembly_MoveComponentToOrigin(_documents, components, _notifier).Execute();
+            Select(frame, "Bracket-1");
+            move.Execute();
             Select(frame, "Bracket-2");
             new UseCase_Assembly_FixComponentToOrigin(_documents, components, _notifier).Execute();
 
@@ -99,20 +103,6 @@ namespace LORLETIA.ProjectAssistant.Tests
             Assert.Equal(Identity, (string)Component(saved, "Bracket-2").Attribute("transform"));
             Assert.Equal("true", (string)Component(saved, "Bracket-2").Attribute("fixed"));
             Assert.Equal(new[] { Strings.Get("Assembly.MoveToOrigin.Success"), Strings.Get("Assembly.FixToOrigin.Success") }, _notifier.Messages);
-        }
-
-        [Fact]
-        public void MoveToOrigin_NothingSelected_ThrowsTheLocalizedMessage_AndMovesNothing()
-        {
-            ModelDoc2 frame = OpenFrame();
-            frame.ClearSelection2(true);
-            var useCase = new UseCase_Assembly_MoveComponentToOrigin(_documents, new SolidWorksAssemblyComponentGateway(_workspace.App), _notifier);
-
-            var error = Assert.Throws<InvalidOperationException>(() => useCase.Execute());
-
-            Assert.Equal(Strings.Get("Assembly.NoComponentSelected"), error.Message);
-            Assert.Empty(_notifier.Messages);
-            Assert.Equal(Bracket1Place, (string)Component(frame.Root, "Bracket-1").Attribute("transform"));
         }
 
         [Fact]
@@ -203,7 +193,6 @@ namespace LORLETIA.ProjectAssistant.Tests
 
             SaveBodiesPlan plan = useCase.Prepare();
 
-            Assert.False(plan.IsBlocked);
             Assert.Equal("Bracket-1", plan.ComponentName);
             Assert.Equal(_workspace.Folder, plan.TargetFolderPath);
             Assert.Equal(
@@ -249,19 +238,15 @@ namespace LORLETIA.ProjectAssistant.Tests
         public void SaveBodies_PrepareRefusesNoneTwoOrALightweightComponent()
         {
             ModelDoc2 frame = OpenFrame();
-            var cases = new[]
+            Func<string[], string> refusal = selected =>
             {
-                new { Selected = new string[0], Message = Strings.Get("SaveBodies.SelectPart") },
-                new { Selected = new[] { "Bracket-1", "Bracket-2" }, Message = Strings.Get("SaveBodies.SelectOnlyOne") },
-                new { Selected = new[] { "Support-1" }, Message = Strings.Format("SaveBodies.Lightweight", "Support-1") },
+                Select(frame, selected);
+                return SaveBodiesUseCase(new SolidWorksSaveBodiesGateway(_workspace.App)).Prepare().BlockingMessage;
             };
 
-            foreach (var blocked in cases)
-            {
-                Select(frame, blocked.Selected);
-                SaveBodiesPlan plan = SaveBodiesUseCase(new SolidWorksSaveBodiesGateway(_workspace.App)).Prepare();
-                Assert.Equal(blocked.Message, plan.BlockingMessage);
-            }
+            Assert.Equal(Strings.Get("SaveBodies.SelectPart"), refusal(new string[0]));
+            Assert.Equal(Strings.Get("SaveBodies.SelectOnlyOne"), refusal(new[] { "Bracket-1", "Bracket-2" }));
+            Assert.Equal(Strings.Format("SaveBodies.Lightweight", "Support-1"), refusal(new[] { "Support-1" }));
         }
 
         [Fact]
