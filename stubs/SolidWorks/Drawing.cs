@@ -18,11 +18,6 @@ namespace SldWorks
             _element = element;
         }
 
-        public string GetName()
-        {
-            return (string)_element.Attribute("name");
-        }
-
         /// <summary>Paper size, type, scale, then width [5] and height [6] in metres.</summary>
         public object GetProperties2()
         {
