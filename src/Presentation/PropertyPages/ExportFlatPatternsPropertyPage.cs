@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using LORLETIA.ProjectAssistant.Application.UseCases.Parts;
 using LORLETIA.ProjectAssistant.Domain.Models;
-using LORLETIA.ProjectAssistant.Infrastructure.SolidWorks;
 using LORLETIA.ProjectAssistant.Localization;
 using SldWorks;
 using SolidWorks.Interop.swpublished;
@@ -31,22 +30,12 @@ namespace LORLETIA.ProjectAssistant.Presentation.PropertyPages
         public const int CustomFolderTextboxId = 10;
         public const int PreviewListboxId = 12;
         public const int RecalculateButtonId = 13;
-        public const int SubscribeButtonId = 24;
+        public const int SubscribeButtonId = PropertyPageControls.SubscribeButtonId;
 
         private const int FormatGroupId = 1;
         private const int FileNameGroupId = 4;
         private const int FolderGroupId = 6;
         private const int PreviewGroupId = 11;
-        private const int SubscribeGroupId = 20;
-        private const int SubscribeLine1Id = 21;
-        private const int SubscribeLine2Id = 22;
-        private const int SubscribeLine3Id = 23;
-
-        private const int PageOptions = (int)(swPropertyManagerPageOptions_e.swPropertyManagerOptions_OkayButton
-            | swPropertyManagerPageOptions_e.swPropertyManagerOptions_CancelButton);
-        private const int GroupOptions = (int)swAddGroupBoxOptions_e.swGroupBoxOptions_Visible;
-        private const int ControlOptions = (int)(swAddControlOptions_e.swControlOptions_Visible
-            | swAddControlOptions_e.swControlOptions_Enabled);
 
         private readonly ISldWorks _swApp;
         private readonly Func<IReadOnlyList<FlatPatternExportPreviewItem>> _recalculateItems;
@@ -92,61 +81,48 @@ namespace LORLETIA.ProjectAssistant.Presentation.PropertyPages
         /// </summary>
         public void Show()
         {
-            int errors = 0;
-            var page = _swApp.CreatePropertyManagerPage(
-                Strings.Get("FlatPatternsPage.Title"), PageOptions, this, ref errors) as PropertyManagerPage2;
-            if (page == null)
-            {
-                throw new InvalidOperationException(Strings.Get("PropertyPage.CreateFailed"));
-            }
+            PropertyManagerPage2 page = PropertyPageControls.CreatePage(_swApp, Strings.Get("FlatPatternsPage.Title"), this);
 
-            var formatGroup = (IPropertyManagerPageGroup)page.AddGroupBox(
-                FormatGroupId, Strings.Get("FlatPatternsPage.FormatGroup"), GroupOptions);
-            var dwgCheckbox = (PropertyManagerPageCheckbox)AddControl(formatGroup, DwgCheckboxId,
+            var formatGroup = PropertyPageControls.AddGroup(
+                page, FormatGroupId, Strings.Get("FlatPatternsPage.FormatGroup"));
+            var dwgCheckbox = (PropertyManagerPageCheckbox)PropertyPageControls.AddControl(formatGroup, DwgCheckboxId,
                 swPropertyManagerPageControlType_e.swControlType_Checkbox,
                 Strings.Get("FlatPatternsPage.Dwg"), Strings.Get("FlatPatternsPage.Dwg.Tip"));
             dwgCheckbox.Checked = _exportAsDwg;
-            var dxfCheckbox = (PropertyManagerPageCheckbox)AddControl(formatGroup, DxfCheckboxId,
+            var dxfCheckbox = (PropertyManagerPageCheckbox)PropertyPageControls.AddControl(formatGroup, DxfCheckboxId,
                 swPropertyManagerPageControlType_e.swControlType_Checkbox,
                 Strings.Get("FlatPatternsPage.Dxf"), Strings.Get("FlatPatternsPage.Dxf.Tip"));
             dxfCheckbox.Checked = _exportAsDxf;
 
-            var fileNameGroup = (IPropertyManagerPageGroup)page.AddGroupBox(
-                FileNameGroupId, Strings.Get("FlatPatternsPage.FileNameGroup"), GroupOptions);
-            var quantityCheckbox = (PropertyManagerPageCheckbox)AddControl(fileNameGroup, QuantityCheckboxId,
+            var fileNameGroup = PropertyPageControls.AddGroup(
+                page, FileNameGroupId, Strings.Get("FlatPatternsPage.FileNameGroup"));
+            var quantityCheckbox = (PropertyManagerPageCheckbox)PropertyPageControls.AddControl(fileNameGroup, QuantityCheckboxId,
                 swPropertyManagerPageControlType_e.swControlType_Checkbox,
                 Strings.Get("FlatPatternsPage.Quantity"), Strings.Get("FlatPatternsPage.Quantity.Tip"));
             quantityCheckbox.Checked = _includeQuantityInFileName;
 
-            var folderGroup = (IPropertyManagerPageGroup)page.AddGroupBox(
-                FolderGroupId, Strings.Get("FlatPatternsPage.FolderGroup"), GroupOptions);
+            var folderGroup = PropertyPageControls.AddGroup(
+                page, FolderGroupId, Strings.Get("FlatPatternsPage.FolderGroup"));
             AddFolderOption(folderGroup, PartFolderOptionId, Strings.Get("FlatPatternsPage.PartFolder"));
             AddFolderOption(folderGroup, SeparateFolderOptionId, Strings.Format(
                 "FlatPatternsPage.SeparateFolder", UseCase_Part_ExportFlatPatterns.ExportSubFolderName));
             AddFolderOption(folderGroup, CustomFolderOptionId, Strings.Get("FlatPatternsPage.CustomFolder"));
-            _customFolderTextbox = (PropertyManagerPageTextbox)folderGroup.AddControl2(CustomFolderTextboxId,
-                (short)swPropertyManagerPageControlType_e.swControlType_Textbox,
-                Strings.Get("FlatPatternsPage.CustomFolder"),
-                (short)swPropertyManagerPageControlLeftAlign_e.swControlAlign_Indent,
-                ControlOptions,
-                Strings.Get("FlatPatternsPage.CustomFolder.Tip"));
+            _customFolderTextbox = (PropertyManagerPageTextbox)PropertyPageControls.AddControl(folderGroup,
+                CustomFolderTextboxId, swPropertyManagerPageControlType_e.swControlType_Textbox,
+                Strings.Get("FlatPatternsPage.CustomFolder"), Strings.Get("FlatPatternsPage.CustomFolder.Tip"), true);
             _customFolderTextbox.Text = _customFolderPath;
             EnableCustomFolderPath();
 
-            var previewGroup = (IPropertyManagerPageGroup)page.AddGroupBox(
-                PreviewGroupId, Strings.Get("FlatPatternsPage.PreviewGroup"), GroupOptions);
-            _previewListbox = (PropertyManagerPageListbox)AddControl(previewGroup, PreviewListboxId,
+            var previewGroup = PropertyPageControls.AddGroup(
+                page, PreviewGroupId, Strings.Get("FlatPatternsPage.PreviewGroup"));
+            _previewListbox = (PropertyManagerPageListbox)PropertyPageControls.AddControl(previewGroup, PreviewListboxId,
                 swPropertyManagerPageControlType_e.swControlType_Listbox,
                 Strings.Get("FlatPatternsPage.PreviewGroup"), string.Empty);
             ShowPreview();
-            AddControl(previewGroup, RecalculateButtonId, swPropertyManagerPageControlType_e.swControlType_Button,
+            PropertyPageControls.AddControl(previewGroup, RecalculateButtonId, swPropertyManagerPageControlType_e.swControlType_Button,
                 Strings.Get("FlatPatternsPage.Recalculate"), Strings.Get("FlatPatternsPage.Recalculate.Tip"));
 
-            var subscribeGroup = (IPropertyManagerPageGroup)page.AddGroupBox(
-                SubscribeGroupId, SubscribeCallToActionHelper.GroupTitle, GroupOptions);
-            object subscribeButton = SubscribeCallToActionHelper.AddContent(subscribeGroup,
-                SubscribeLine1Id, SubscribeLine2Id, SubscribeLine3Id, SubscribeButtonId, ControlOptions);
-            SubscribeCallToActionHelper.Style(subscribeButton);
+            PropertyPageControls.AddSubscribeGroup(page);
 
             try
             {
@@ -202,7 +178,7 @@ namespace LORLETIA.ProjectAssistant.Presentation.PropertyPages
             }
             else if (id == SubscribeButtonId)
             {
-                OpenChannel();
+                PropertyPageControls.OpenChannel(_swApp);
             }
         }
 
@@ -254,7 +230,7 @@ namespace LORLETIA.ProjectAssistant.Presentation.PropertyPages
             }
             catch (Exception ex)
             {
-                ShowUnexpectedError(ex);
+                PropertyPageControls.ShowUnexpectedError(_swApp, ex);
             }
         }
 
@@ -290,38 +266,10 @@ namespace LORLETIA.ProjectAssistant.Presentation.PropertyPages
 
         private void AddFolderOption(IPropertyManagerPageGroup group, int id, string caption)
         {
-            var option = (PropertyManagerPageOption)AddControl(group, id,
+            var option = (PropertyManagerPageOption)PropertyPageControls.AddControl(group, id,
                 swPropertyManagerPageControlType_e.swControlType_Option, caption, string.Empty);
             option.Checked = id == _folderOptionId;
         }
 
-        private void OpenChannel()
-        {
-            // The page stays open when no browser starts; the user is told why.
-            try
-            {
-                SubscribeCallToActionHelper.OpenChannel();
-            }
-            catch (Exception ex)
-            {
-                ShowUnexpectedError(ex);
-            }
-        }
-
-        private void ShowUnexpectedError(Exception ex)
-        {
-            new SolidWorksUserNotifier(_swApp).ShowMessage(Strings.Format("Common.UnexpectedError", ex.Message));
-        }
-
-        private static object AddControl(
-            IPropertyManagerPageGroup group,
-            int id,
-            swPropertyManagerPageControlType_e type,
-            string caption,
-            string tip)
-        {
-            return group.AddControl2(id, (short)type, caption,
-                (short)swPropertyManagerPageControlLeftAlign_e.swControlAlign_LeftEdge, ControlOptions, tip);
-        }
     }
 }

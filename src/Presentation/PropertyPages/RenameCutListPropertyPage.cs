@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using LORLETIA.ProjectAssistant.Domain.Models;
-using LORLETIA.ProjectAssistant.Infrastructure.SolidWorks;
 using LORLETIA.ProjectAssistant.Localization;
 using SldWorks;
 using SolidWorks.Interop.swpublished;
@@ -23,21 +22,11 @@ namespace LORLETIA.ProjectAssistant.Presentation.PropertyPages
         public const int PrefixTextboxId = 3;
         public const int RenameButtonId = 4;
         public const int ItemsListboxId = 6;
-        public const int SubscribeButtonId = 24;
+        public const int SubscribeButtonId = PropertyPageControls.SubscribeButtonId;
 
         private const int RenameGroupId = 1;
         private const int PrefixLabelId = 2;
         private const int ItemsLabelId = 5;
-        private const int SubscribeGroupId = 20;
-        private const int SubscribeLine1Id = 21;
-        private const int SubscribeLine2Id = 22;
-        private const int SubscribeLine3Id = 23;
-
-        private const int PageOptions = (int)(swPropertyManagerPageOptions_e.swPropertyManagerOptions_OkayButton
-            | swPropertyManagerPageOptions_e.swPropertyManagerOptions_CancelButton);
-        private const int GroupOptions = (int)swAddGroupBoxOptions_e.swGroupBoxOptions_Visible;
-        private const int ControlOptions = (int)(swAddControlOptions_e.swControlOptions_Visible
-            | swAddControlOptions_e.swControlOptions_Enabled);
 
         private readonly ISldWorks _swApp;
         private readonly IReadOnlyList<CutListItemInfo> _originalItems;
@@ -85,36 +74,26 @@ namespace LORLETIA.ProjectAssistant.Presentation.PropertyPages
         /// </summary>
         public void Show()
         {
-            int errors = 0;
-            var page = _swApp.CreatePropertyManagerPage(
-                Strings.Get("RenameCutListPage.Title"), PageOptions, this, ref errors) as PropertyManagerPage2;
-            if (page == null)
-            {
-                throw new InvalidOperationException(Strings.Get("PropertyPage.CreateFailed"));
-            }
+            PropertyManagerPage2 page = PropertyPageControls.CreatePage(_swApp, Strings.Get("RenameCutListPage.Title"), this);
 
-            var renameGroup = (IPropertyManagerPageGroup)page.AddGroupBox(
-                RenameGroupId, Strings.Get("RenameCutListPage.Group"), GroupOptions);
-            AddControl(renameGroup, PrefixLabelId, swPropertyManagerPageControlType_e.swControlType_Label,
+            IPropertyManagerPageGroup renameGroup = PropertyPageControls.AddGroup(
+                page, RenameGroupId, Strings.Get("RenameCutListPage.Group"));
+            PropertyPageControls.AddControl(renameGroup, PrefixLabelId, swPropertyManagerPageControlType_e.swControlType_Label,
                 Strings.Get("RenameCutListPage.Prefix"), string.Empty);
-            var prefixTextbox = (PropertyManagerPageTextbox)AddControl(renameGroup, PrefixTextboxId,
+            var prefixTextbox = (PropertyManagerPageTextbox)PropertyPageControls.AddControl(renameGroup, PrefixTextboxId,
                 swPropertyManagerPageControlType_e.swControlType_Textbox,
                 Strings.Get("RenameCutListPage.Prefix"), Strings.Get("RenameCutListPage.Prefix.Tip"));
             prefixTextbox.Text = _customNamePrefix;
-            AddControl(renameGroup, RenameButtonId, swPropertyManagerPageControlType_e.swControlType_Button,
+            PropertyPageControls.AddControl(renameGroup, RenameButtonId, swPropertyManagerPageControlType_e.swControlType_Button,
                 Strings.Get("RenameCutListPage.Rename"), Strings.Get("RenameCutListPage.Rename.Tip"));
-            AddControl(renameGroup, ItemsLabelId, swPropertyManagerPageControlType_e.swControlType_Label,
+            PropertyPageControls.AddControl(renameGroup, ItemsLabelId, swPropertyManagerPageControlType_e.swControlType_Label,
                 Strings.Get("RenameCutListPage.Items"), string.Empty);
-            _itemsListbox = (PropertyManagerPageListbox)AddControl(renameGroup, ItemsListboxId,
+            _itemsListbox = (PropertyManagerPageListbox)PropertyPageControls.AddControl(renameGroup, ItemsListboxId,
                 swPropertyManagerPageControlType_e.swControlType_Listbox,
                 Strings.Get("RenameCutListPage.Items"), string.Empty);
             ShowItems();
 
-            var subscribeGroup = (IPropertyManagerPageGroup)page.AddGroupBox(
-                SubscribeGroupId, SubscribeCallToActionHelper.GroupTitle, GroupOptions);
-            object subscribeButton = SubscribeCallToActionHelper.AddContent(subscribeGroup,
-                SubscribeLine1Id, SubscribeLine2Id, SubscribeLine3Id, SubscribeButtonId, ControlOptions);
-            SubscribeCallToActionHelper.Style(subscribeButton);
+            PropertyPageControls.AddSubscribeGroup(page);
 
             try
             {
@@ -142,7 +121,7 @@ namespace LORLETIA.ProjectAssistant.Presentation.PropertyPages
             }
             else if (id == SubscribeButtonId)
             {
-                OpenChannel();
+                PropertyPageControls.OpenChannel(_swApp);
             }
         }
 
@@ -212,28 +191,5 @@ namespace LORLETIA.ProjectAssistant.Presentation.PropertyPages
             _itemsListbox.AddItems(names);
         }
 
-        private void OpenChannel()
-        {
-            // The page stays open when no browser starts; the user is told why.
-            try
-            {
-                SubscribeCallToActionHelper.OpenChannel();
-            }
-            catch (Exception ex)
-            {
-                new SolidWorksUserNotifier(_swApp).ShowMessage(Strings.Format("Common.UnexpectedError", ex.Message));
-            }
-        }
-
-        private static object AddControl(
-            IPropertyManagerPageGroup group,
-            int id,
-            swPropertyManagerPageControlType_e type,
-            string caption,
-            string tip)
-        {
-            return group.AddControl2(id, (short)type, caption,
-                (short)swPropertyManagerPageControlLeftAlign_e.swControlAlign_LeftEdge, ControlOptions, tip);
-        }
     }
 }

@@ -1,7 +1,6 @@
 using System;
 using LORLETIA.ProjectAssistant.Domain.Enums;
 using LORLETIA.ProjectAssistant.Domain.Models;
-using LORLETIA.ProjectAssistant.Infrastructure.SolidWorks;
 using LORLETIA.ProjectAssistant.Localization;
 using SldWorks;
 using SolidWorks.Interop.swpublished;
@@ -37,22 +36,12 @@ namespace LORLETIA.ProjectAssistant.Presentation.PropertyPages
         public const int MassUnitComboboxId = 16;
         public const int VolumeUnitsCheckboxId = 17;
         public const int VolumeUnitComboboxId = 18;
-        public const int SubscribeButtonId = 24;
+        public const int SubscribeButtonId = PropertyPageControls.SubscribeButtonId;
 
         private const int DocumentsGroupId = 1;
         private const int NameFilterLabelId = 4;
         private const int ViewGroupId = 7;
         private const int UnitsGroupId = 10;
-        private const int SubscribeGroupId = 20;
-        private const int SubscribeLine1Id = 21;
-        private const int SubscribeLine2Id = 22;
-        private const int SubscribeLine3Id = 23;
-
-        private const int PageOptions = (int)(swPropertyManagerPageOptions_e.swPropertyManagerOptions_OkayButton
-            | swPropertyManagerPageOptions_e.swPropertyManagerOptions_CancelButton);
-        private const int GroupOptions = (int)swAddGroupBoxOptions_e.swGroupBoxOptions_Visible;
-        private const int ControlOptions = (int)(swAddControlOptions_e.swControlOptions_Visible
-            | swAddControlOptions_e.swControlOptions_Enabled);
 
         private static readonly LinearUnit[] LinearUnits = (LinearUnit[])Enum.GetValues(typeof(LinearUnit));
         private static readonly MassUnit[] MassUnits = (MassUnit[])Enum.GetValues(typeof(MassUnit));
@@ -96,62 +85,38 @@ namespace LORLETIA.ProjectAssistant.Presentation.PropertyPages
         /// </summary>
         public void Show()
         {
-            int errors = 0;
-            var page = _swApp.CreatePropertyManagerPage(
-                Strings.Get("StandardizePage.Title"), PageOptions, this, ref errors) as PropertyManagerPage2;
-            if (page == null)
-            {
-                throw new InvalidOperationException(Strings.Get("PropertyPage.CreateFailed"));
-            }
+            PropertyManagerPage2 page = PropertyPageControls.CreatePage(_swApp, Strings.Get("StandardizePage.Title"), this);
 
-            var documentsGroup = (IPropertyManagerPageGroup)page.AddGroupBox(
-                DocumentsGroupId, Strings.Get("StandardizePage.DocumentsGroup"), GroupOptions);
+            var documentsGroup = PropertyPageControls.AddGroup(
+                page, DocumentsGroupId, Strings.Get("StandardizePage.DocumentsGroup"));
             AddCheckbox(documentsGroup, IncludeSubAssembliesCheckboxId, Strings.Get("StandardizePage.IncludeSubAssemblies"),
                 Strings.Get("StandardizePage.IncludeSubAssemblies.Tip"), _includeSubAssemblies);
             AddCheckbox(documentsGroup, IncludeAssembliesCheckboxId, Strings.Get("StandardizePage.IncludeAssemblies"),
                 Strings.Get("StandardizePage.IncludeAssemblies.Tip"), _includeAssemblies);
-            AddControl(documentsGroup, NameFilterLabelId, swPropertyManagerPageControlType_e.swControlType_Label,
+            PropertyPageControls.AddControl(documentsGroup, NameFilterLabelId, swPropertyManagerPageControlType_e.swControlType_Label,
                 Strings.Get("StandardizePage.NameFilter"), string.Empty, false);
-            var filterTexts = new string[NameFilterModes.Length];
-            for (int i = 0; i < NameFilterModes.Length; i++)
-            {
-                filterTexts[i] = GetNameFilterModeText(NameFilterModes[i]);
-            }
+            string[] filterTexts = Array.ConvertAll(NameFilterModes, GetNameFilterModeText);
 
             AddCombobox(documentsGroup, NameFilterModeComboboxId, Strings.Get("StandardizePage.NameFilter"),
                 false, filterTexts, Array.IndexOf(NameFilterModes, _nameFilterMode));
-            var filterTextbox = (PropertyManagerPageTextbox)AddControl(documentsGroup, NameFilterTextboxId,
+            var filterTextbox = (PropertyManagerPageTextbox)PropertyPageControls.AddControl(documentsGroup, NameFilterTextboxId,
                 swPropertyManagerPageControlType_e.swControlType_Textbox,
                 Strings.Get("StandardizePage.NameFilter"), Strings.Get("StandardizePage.NameFilterText.Tip"), false);
             filterTextbox.Text = _nameFilterText;
 
-            var viewGroup = (IPropertyManagerPageGroup)page.AddGroupBox(
-                ViewGroupId, Strings.Get("StandardizePage.ViewGroup"), GroupOptions);
+            var viewGroup = PropertyPageControls.AddGroup(
+                page, ViewGroupId, Strings.Get("StandardizePage.ViewGroup"));
             AddCheckbox(viewGroup, IsometricViewCheckboxId, Strings.Get("StandardizePage.IsometricView"),
                 Strings.Get("StandardizePage.IsometricView.Tip"), _standardizeIsometricView);
             AddCheckbox(viewGroup, BoundingBoxCheckboxId, Strings.Get("StandardizePage.BoundingBox"),
                 Strings.Get("StandardizePage.BoundingBox.Tip"), _standardizeBoundingBox);
 
-            var linearTexts = new string[LinearUnits.Length];
-            for (int i = 0; i < LinearUnits.Length; i++)
-            {
-                linearTexts[i] = GetLinearUnitText(LinearUnits[i]);
-            }
+            string[] linearTexts = Array.ConvertAll(LinearUnits, GetLinearUnitText);
+            string[] massTexts = Array.ConvertAll(MassUnits, GetMassUnitText);
+            string[] volumeTexts = Array.ConvertAll(VolumeUnits, GetVolumeUnitText);
 
-            var massTexts = new string[MassUnits.Length];
-            for (int i = 0; i < MassUnits.Length; i++)
-            {
-                massTexts[i] = GetMassUnitText(MassUnits[i]);
-            }
-
-            var volumeTexts = new string[VolumeUnits.Length];
-            for (int i = 0; i < VolumeUnits.Length; i++)
-            {
-                volumeTexts[i] = GetVolumeUnitText(VolumeUnits[i]);
-            }
-
-            var unitsGroup = (IPropertyManagerPageGroup)page.AddGroupBox(
-                UnitsGroupId, Strings.Get("StandardizePage.UnitsGroup"), GroupOptions);
+            var unitsGroup = PropertyPageControls.AddGroup(
+                page, UnitsGroupId, Strings.Get("StandardizePage.UnitsGroup"));
             AddCheckbox(unitsGroup, LinearUnitsCheckboxId, Strings.Get("StandardizePage.LinearUnit"),
                 Strings.Get("StandardizePage.LinearUnit.Tip"), _standardizeUnitsLinear);
             AddCombobox(unitsGroup, LinearUnitComboboxId, Strings.Get("StandardizePage.LinearUnit"),
@@ -169,11 +134,7 @@ namespace LORLETIA.ProjectAssistant.Presentation.PropertyPages
             AddCombobox(unitsGroup, VolumeUnitComboboxId, Strings.Get("StandardizePage.VolumeUnit"),
                 true, volumeTexts, Array.IndexOf(VolumeUnits, _volumeUnit));
 
-            var subscribeGroup = (IPropertyManagerPageGroup)page.AddGroupBox(
-                SubscribeGroupId, SubscribeCallToActionHelper.GroupTitle, GroupOptions);
-            object subscribeButton = SubscribeCallToActionHelper.AddContent(subscribeGroup,
-                SubscribeLine1Id, SubscribeLine2Id, SubscribeLine3Id, SubscribeButtonId, ControlOptions);
-            SubscribeCallToActionHelper.Style(subscribeButton);
+            PropertyPageControls.AddSubscribeGroup(page);
 
             _page = page;
             EnableDependentControls();
@@ -260,19 +221,9 @@ namespace LORLETIA.ProjectAssistant.Presentation.PropertyPages
 
         public void OnButtonPress(int id)
         {
-            if (id != SubscribeButtonId)
+            if (id == SubscribeButtonId)
             {
-                return;
-            }
-
-            // The page stays open when no browser starts; the user is told why.
-            try
-            {
-                SubscribeCallToActionHelper.OpenChannel();
-            }
-            catch (Exception ex)
-            {
-                new SolidWorksUserNotifier(_swApp).ShowMessage(Strings.Format("Common.UnexpectedError", ex.Message));
+                PropertyPageControls.OpenChannel(_swApp);
             }
         }
 
@@ -411,31 +362,17 @@ namespace LORLETIA.ProjectAssistant.Presentation.PropertyPages
 
         private static void AddCheckbox(IPropertyManagerPageGroup group, int id, string caption, string tip, bool isChecked)
         {
-            var checkbox = (PropertyManagerPageCheckbox)AddControl(group, id,
+            var checkbox = (PropertyManagerPageCheckbox)PropertyPageControls.AddControl(group, id,
                 swPropertyManagerPageControlType_e.swControlType_Checkbox, caption, tip, false);
             checkbox.Checked = isChecked;
         }
 
         private static void AddCombobox(IPropertyManagerPageGroup group, int id, string caption, bool indent, string[] items, int selection)
         {
-            var combobox = (PropertyManagerPageCombobox)AddControl(group, id,
+            var combobox = (PropertyManagerPageCombobox)PropertyPageControls.AddControl(group, id,
                 swPropertyManagerPageControlType_e.swControlType_Combobox, caption, string.Empty, indent);
             combobox.AddItems(items);
             combobox.CurrentSelection = (short)selection;
-        }
-
-        private static object AddControl(
-            IPropertyManagerPageGroup group,
-            int id,
-            swPropertyManagerPageControlType_e type,
-            string caption,
-            string tip,
-            bool indent)
-        {
-            short leftAlign = indent
-                ? (short)swPropertyManagerPageControlLeftAlign_e.swControlAlign_Indent
-                : (short)swPropertyManagerPageControlLeftAlign_e.swControlAlign_LeftEdge;
-            return group.AddControl2(id, (short)type, caption, leftAlign, ControlOptions, tip);
         }
     }
 }
