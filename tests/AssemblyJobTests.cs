@@ -8,6 +8,7 @@ using LORLETIA.ProjectAssistant.Domain.Enums;
 using LORLETIA.ProjectAssistant.Domain.Models;
 using LORLETIA.ProjectAssistant.Infrastructure.SolidWorks;
 using LORLETIA.ProjectAssistant.Localization;
+using LORLETIA.ProjectAssistant.Presentation.CommandHandlers;
 using SldWorks;
 using Xunit;
 
@@ -84,7 +85,7 @@ namespace LORLETIA.ProjectAssistant.Tests
             new UseCase_Assembly_SaveBodies(_documents, gateway, new SolidWorksFileSystemGateway(), _notifier);
 
         [Fact]
-        public void MoveAndFixToOrigin_SelectedComponentGetsIdentityTransform_FixAlsoFixesIt_NoneSelectedThrows()
+        public void MoveAndFixToOrigin_SelectedComponentGetsIdentityTransform_FixFixesOnlyIt_NoneSelectedThrows()
         {
             ModelDoc2 frame = OpenFrame();
             var components = new SolidWorksAssemblyComponentGateway(_workspace.App);
@@ -94,7 +95,7 @@ namespace LORLETIA.ProjectAssistant.Tests
 
             Select(frame, "Bracket-1");
             move.Execute();
-            Select(frame, "Bracket-2");
+            Select(frame, "Bracket-2", "Bracket-3");
             new UseCase_Assembly_FixComponentToOrigin(_documents, components, _notifier).Execute();
 
             XElement saved = SaveAndRead(frame);
@@ -102,6 +103,7 @@ namespace LORLETIA.ProjectAssistant.Tests
             Assert.Null(Component(saved, "Bracket-1").Attribute("fixed"));
             Assert.Equal(Identity, (string)Component(saved, "Bracket-2").Attribute("transform"));
             Assert.Equal("true", (string)Component(saved, "Bracket-2").Attribute("fixed"));
+            Assert.Null(Component(saved, "Bracket-3").Attribute("fixed"));
             Assert.Equal(new[] { Strings.Get("Assembly.MoveToOrigin.Success"), Strings.Get("Assembly.FixToOrigin.Success") }, _notifier.Messages);
         }
 
@@ -247,6 +249,17 @@ namespace LORLETIA.ProjectAssistant.Tests
             Assert.Equal(Strings.Get("SaveBodies.SelectPart"), refusal(new string[0]));
             Assert.Equal(Strings.Get("SaveBodies.SelectOnlyOne"), refusal(new[] { "Bracket-1", "Bracket-2" }));
             Assert.Equal(Strings.Format("SaveBodies.Lightweight", "Support-1"), refusal(new[] { "Support-1" }));
+        }
+
+        [Fact]
+        public void SaveBodies_OnASubAssembly_TheHandlerShowsWhyInsteadOfThrowing()
+        {
+            File.WriteAllText(_workspace.PathOf("Frame.SLDASM"), File.ReadAllText(_workspace.PathOf("Frame.SLDASM")).Replace("suppression=\"1\"", ""));
+            Select(OpenFrame(), "Support-1");
+
+            List<string> shown = MessageBoxes.Answer(() => new CommandHandler_Assembly(_workspace.App).OnSaveBodies());
+
+            Assert.Equal(new[] { Strings.Format("Common.UnexpectedError", Strings.Get("SaveBodies.NotAPart")) }, shown);
         }
 
         [Fact]

@@ -1,7 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Windows.Forms;
 using LORLETIA.ProjectAssistant.ConverterModule.Models;
+using LORLETIA.ProjectAssistant.ConverterModule.Presentation;
 using LORLETIA.ProjectAssistant.ConverterModule.Services;
 using Xunit;
 
@@ -174,6 +177,17 @@ namespace LORLETIA.ProjectAssistant.Tests
         public void GetTargetPath_KeepsFolderAndSwapsExtension(string name, FileFormat target, string expectedName)
         {
             Assert.Equal(Path.Combine(_dir, expectedName), _converter.GetTargetPath(Path.Combine(_dir, name), target));
+        }
+
+        [Fact]
+        public void ConverterForm_DocksTheFileListBetweenItsPanels()
+        {
+            using (var form = new ConverterForm())
+            {
+                Control list = form.Controls["lvFiles"];
+                Assert.All(form.Controls.Cast<Control>().Where(c => c != list),
+                    panel => Assert.False(panel.Bounds.IntersectsWith(list.Bounds)));
+            }
         }
     }
 }

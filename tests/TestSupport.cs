@@ -1,6 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
 using LORLETIA.ProjectAssistant.Domain.Ports;
 using SldWorks;
 
@@ -21,6 +24,31 @@ namespace LORLETIA.ProjectAssistant.Tests
         {
             Messages.Add(message);
             return ConfirmAnswer;
+        }
+    }
+
+    /// <summary>Stands for the user before the message boxes a job shows: reads each and closes it.</summary>
+    public static class MessageBoxes
+    {
+        public static List<string> Answer(Action job)
+        {
+            var shown = new List<string>();
+            using (var timer = new Timer { Interval = 100 })
+            {
+                timer.Tick += (s, e) =>
+                {
+                    foreach (Form box in System.Windows.Forms.Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList())
+                    {
+                        // Mono's message box draws its text itself and keeps it in this field.
+                        shown.Add((string)box.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(box));
+                        box.Close();
+                    }
+                };
+                timer.Start();
+                job();
+            }
+
+            return shown;
         }
     }
 

@@ -220,8 +220,8 @@ namespace SldWorks
         {
             using (var dialog = new OpenFileDialog { Filter = "CAD documents (*.SLDPRT;*.SLDASM;*.SLDDRW)|*.SLDPRT;*.SLDASM;*.SLDDRW;*.sldprt;*.sldasm;*.slddrw|All files (*.*)|*.*" })
             {
-                string folder = Path.GetDirectoryName(ActiveModel?.GetPathName() ?? "");
-                if (!string.IsNullOrEmpty(folder)) dialog.InitialDirectory = folder;
+                string path = ActiveModel?.GetPathName();
+                if (!string.IsNullOrEmpty(path)) dialog.InitialDirectory = Path.GetDirectoryName(path);
                 if (dialog.ShowDialog(this) == DialogResult.OK) Open(dialog.FileName);
             }
             RefreshView();

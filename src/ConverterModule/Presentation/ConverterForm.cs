@@ -64,7 +64,7 @@ namespace LORLETIA.ProjectAssistant.ConverterModule.Presentation
             btnConvert.Click += BtnConvert_Click;
             bottomPanel.Controls.AddRange(new Control[] { progressBar, lblProgress, btnConvert });
 
-            Controls.AddRange(new Control[] { topPanel, lvFiles, bottomPanel });
+            Controls.AddRange(new Control[] { lvFiles, topPanel, bottomPanel });
             Text = "DWG ↔ DXF Converter";
             Width = 600;
             Height = 500;

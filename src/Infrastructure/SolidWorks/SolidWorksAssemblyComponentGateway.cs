@@ -29,11 +29,13 @@ namespace LORLETIA.ProjectAssistant.Infrastructure.SolidWorks
         }
 
         /// <summary>
-        /// Moves the component first, then fixes it with the component still selected.
+        /// Moves the component first, then fixes it with only that component selected.
         /// </summary>
         public void FixSelectedComponentToOrigin()
         {
             ModelDoc2 model = MoveToOrigin();
+            Component2 component = model.ISelectionManager.GetSelectedObjectsComponent4(1, -1) as Component2;
+            component.Select4(false, null, false);
             ((AssemblyDoc)model).FixComponent();
             model.EditRebuild3();
         }

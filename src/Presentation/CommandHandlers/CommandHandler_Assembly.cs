@@ -58,9 +58,11 @@ namespace LORLETIA.ProjectAssistant.Presentation.CommandHandlers
             var userNotifier = new SolidWorksUserNotifier(_swApp);
             var useCase = new UseCase_Assembly_SaveBodies(documentGateway, saveBodiesGateway, fileSystemGateway, userNotifier);
 
-            // Prepare runs outside ExecuteSafely, so an exception here is not turned into the
-            // error message.
-            var plan = useCase.Prepare();
+            // Prepare runs under ExecuteSafely, so an exception here is turned into the error message.
+            Domain.Models.SaveBodiesPlan plan = null;
+            ExecuteSafely(() => plan = useCase.Prepare());
+            if (plan == null)
+                return;
             if (plan.IsBlocked)
             {
                 userNotifier.ShowWarningMessage(plan.BlockingMessage);
