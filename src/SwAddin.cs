@@ -54,12 +54,14 @@ namespace LORLETIA.ProjectAssistant
 
             // Writing under HKLM needs administrator rights; if CreateSubKey fails, the exception
             // propagates and registration fails.
-            RegistryKey rKey = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\SolidWorks\Addins\" + t.GUID.ToString("B"));
-            // The default value 0 is kept as written; the Title and Description below are the text
-            // the CAD system shows in its add-in list.
-            rKey.SetValue(null, 0);  // Load at startup
-            rKey.SetValue("Title", SwAddin.AddinTitle);
-            rKey.SetValue("Description", SwAddin.AddinDescription);
+            using (RegistryKey rKey = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\SolidWorks\Addins\" + t.GUID.ToString("B")))
+            {
+                // The default value 0 is kept as written; the Title and Description below are the
+                // text the CAD system shows in its add-in list.
+                rKey.SetValue(null, 0);  // Load at startup
+                rKey.SetValue("Title", SwAddin.AddinTitle);
+                rKey.SetValue("Description", SwAddin.AddinDescription);
+            }
         }
 
         [ComUnregisterFunction]

@@ -189,5 +189,27 @@ namespace LORLETIA.ProjectAssistant.Tests
                     panel => Assert.False(panel.Bounds.IntersectsWith(list.Bounds)));
             }
         }
+
+        /// <summary>
+        /// The conversion runs on a worker thread and goes on after the user closes the form.
+        /// </summary>
+        [Fact]
+        public void ConverterForm_ClosedDuringAConversion_TheRestStillConvertsWithoutThrowing()
+        {
+            var jobs = new List<ConversionJob> { JobFor(WriteDwg("first.dwg")), JobFor(WriteDxf("second.dxf")) };
+            DwgDxfConverter running;
+            using (var form = new ConverterForm())
+            {
+                form.Show();
+                running = (DwgDxfConverter)typeof(ConverterForm)
+                    .GetField("_converter", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                    .GetValue(form);
+                form.Close();
+            }
+
+            running.Convert(jobs);
+
+            Assert.All(jobs, job => Assert.Equal(ConversionStatus.Completed, job.Status));
+        }
     }
 }

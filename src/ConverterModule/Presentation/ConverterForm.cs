@@ -216,5 +216,19 @@ namespace LORLETIA.ProjectAssistant.ConverterModule.Presentation
                 }
             }));
         }
+
+        protected override void Dispose(bool disposing)
+        {
+            // A conversion may still be running on the worker thread after the form is closed;
+            // it goes on converting, but its events no longer reach the disposed form.
+            if (disposing)
+            {
+                _converter.ProgressChanged -= Converter_ProgressChanged;
+                _converter.ConversionCompleted -= Converter_ConversionCompleted;
+                _converter.ConversionFailed -= Converter_ConversionFailed;
+            }
+
+            base.Dispose(disposing);
+        }
     }
 }

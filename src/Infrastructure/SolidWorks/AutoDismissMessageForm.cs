@@ -31,7 +31,10 @@ namespace LORLETIA.ProjectAssistant.Infrastructure.SolidWorks
             BackColor = SystemColors.Window;
 
             var icon = new PictureBox();
-            icon.Image = SystemIcons.Information.ToBitmap();
+            Bitmap iconImage = SystemIcons.Information.ToBitmap();
+            icon.Image = iconImage;
+            // Disposing the picture box leaves its image alone, so the bitmap goes with it here.
+            icon.Disposed += (sender, e) => iconImage.Dispose();
             icon.SizeMode = PictureBoxSizeMode.StretchImage;
             icon.Size = new Size(IconSize, IconSize);
 

@@ -647,9 +647,7 @@ namespace LORLETIA.ProjectAssistant.Infrastructure.SolidWorks
                 bbData.ReferenceFaceOrPlane = (int)swGlobalBoundingBoxFitOptions_e.swBoundingBoxType_BestFitSize;
                 bbData.IncludeSurfaces = true;
                 bbData.IncludeHiddenBodies = true;
-                featureMgr.CreateFeature(bbData);
-
-                return true;
+                return featureMgr.CreateFeature(bbData) != null;
             }
             catch
             {

@@ -225,6 +225,13 @@ namespace LORLETIA.ProjectAssistant.Infrastructure.SolidWorks
                     nameof(newNames));
             }
 
+            // Names are checked before the first pass, so an empty one leaves no item under a
+            // temporary name.
+            if (newNames.Any(string.IsNullOrWhiteSpace))
+            {
+                throw new ArgumentException("New name cannot be null or empty.", nameof(newNames));
+            }
+
             // First pass frees every original name before any final name is set; swapping two
             // items, A to B and B to A, would otherwise collide on the first rename.
             for (int index = 0; index < itemIds.Count; index++)

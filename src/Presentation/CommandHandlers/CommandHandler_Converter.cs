@@ -11,10 +11,12 @@ namespace LORLETIA.ProjectAssistant.Presentation.CommandHandlers
         {
             try
             {
-                // The form is modal and blocks until closed; open errors are shown with the shared
-                // title.
-                var form = new LORLETIA.ProjectAssistant.ConverterModule.Presentation.ConverterForm();
-                form.ShowDialog();
+                // The form is modal and blocks until closed, then is disposed; open errors are
+                // shown with the shared title.
+                using (var form = new LORLETIA.ProjectAssistant.ConverterModule.Presentation.ConverterForm())
+                {
+                    form.ShowDialog();
+                }
             }
             catch (Exception ex)
             {

@@ -110,13 +110,16 @@ namespace LORLETIA.ProjectAssistant.Presentation.Forms
                 BackColor = HeaderBackColor,
             };
 
+            Image headerIcon = LoadFileInfoIcon();
             var icon = new PictureBox
             {
                 Size = new Size(HeaderIconSize, HeaderIconSize),
                 Location = new Point(SideMargin, (header.Height - HeaderIconSize) / 2),
                 SizeMode = PictureBoxSizeMode.Zoom,
-                Image = LoadFileInfoIcon(),
+                Image = headerIcon,
             };
+            // The header bitmap is the dialog's own, so it is disposed with the picture box.
+            icon.Disposed += (sender, e) => headerIcon?.Dispose();
 
             // Text starts 14 pixels right of the icon: 20 + 48 + 14 = 82.
             int textLeft = SideMargin + HeaderIconSize + 14;

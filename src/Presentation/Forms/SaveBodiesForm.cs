@@ -149,6 +149,7 @@ namespace LORLETIA.ProjectAssistant.Presentation.Forms
 
             var targetFolderTooltip = new ToolTip();
             targetFolderTooltip.SetToolTip(targetFolderBox, targetFolderPath);
+            Disposed += (sender, e) => targetFolderTooltip.Dispose();
 
             var targetFolderLabel = new Label
             {
